@@ -83,10 +83,11 @@ public class Smelter
 
     public bool OnAddFuel(Switch sw, Humanoid user, ItemDrop.ItemData item)
     {
+        Inventory inventory = user.GetInventory();
         string fuel = m_fuelItem?.m_itemData.m_shared.m_name;
-        ItemDrop.ItemData held = user.GetInventory().GetItem(fuel);
+        ItemDrop.ItemData held = inventory.GetItem(fuel);
         if (held == null || (item != null && item.m_shared.m_name != fuel) || m_fuel >= m_maxFuel) return false;
-        user.GetInventory().RemoveOneItem(held);
+        inventory.RemoveOneItem(held);
         m_fuel++;
         return true;
     }
