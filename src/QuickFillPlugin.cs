@@ -46,10 +46,10 @@ namespace QuickFill
         /// <summary>Find the first inventory item this smelter can process / Найти первый предмет в инвентаре, который принимает печь.</summary>
         private static ItemDrop.ItemData FindCookable(Smelter smelter, Inventory inventory)
         {
-            List<Smelter.ItemConversion> c = smelter.m_conversion;
-            for (int j = 0; j < c.Count; j++)
+            List<Smelter.ItemConversion> conversions = smelter.m_conversion;
+            for (int i = 0; i < conversions.Count; i++)
             {
-                ItemDrop from = c[j].m_from;
+                ItemDrop from = conversions[i].m_from;
                 if (from == null) continue;
                 ItemDrop.ItemData found = inventory.GetItem(from.m_itemData.m_shared.m_name);
                 if (found != null) return found;
