@@ -60,8 +60,8 @@ namespace QuickFill
         [HarmonyPatch(typeof(Smelter), nameof(Smelter.OnAddFuel))]
         private static class FillFuelPatch
         {
-            private static readonly System.Func<Smelter, Switch, Humanoid, ItemDrop.ItemData, bool> Original =
-                AccessTools.MethodDelegate<System.Func<Smelter, Switch, Humanoid, ItemDrop.ItemData, bool>>(
+            private static readonly Func<Smelter, Switch, Humanoid, ItemDrop.ItemData, bool> Original =
+                AccessTools.MethodDelegate<Func<Smelter, Switch, Humanoid, ItemDrop.ItemData, bool>>(
                     AccessTools.Method(typeof(Smelter), nameof(Smelter.OnAddFuel)));
 
             private static bool _filling;
@@ -112,8 +112,8 @@ namespace QuickFill
         [HarmonyPatch(typeof(Smelter), nameof(Smelter.OnAddOre))]
         private static class FillOrePatch
         {
-            private static readonly System.Func<Smelter, Switch, Humanoid, ItemDrop.ItemData, bool> Original =
-                AccessTools.MethodDelegate<System.Func<Smelter, Switch, Humanoid, ItemDrop.ItemData, bool>>(
+            private static readonly Func<Smelter, Switch, Humanoid, ItemDrop.ItemData, bool> Original =
+                AccessTools.MethodDelegate<Func<Smelter, Switch, Humanoid, ItemDrop.ItemData, bool>>(
                     AccessTools.Method(typeof(Smelter), nameof(Smelter.OnAddOre)));
 
             private static bool _filling;
